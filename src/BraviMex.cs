@@ -54,7 +54,7 @@ namespace CheckUpInterFace
         string keShiCodeAndName = "117^^^体检中心";
         string keShiCodeAndName2 = "117^体检中心";
 
-        string url = "http://192.168.100.215:8002/esb/runtime/route";//门诊对接web地址
+        string url = System.Configuration.ConfigurationManager.AppSettings["PlatformUrl"] ?? "http://192.168.100.215:8002/esb/runtime/route";//门诊对接web地址
         #endregion
 
         #region 属性公开

@@ -4,9 +4,7 @@ using CheckUpBE;
 using System.Xml.Serialization;
 using System.Data.SqlClient;
 using CommonAccess;
-using CommonModule;
 using LogHelper;
-using CheckUpBE.Action;
 
 namespace CheckUpInterFace
 {

@@ -12,8 +12,6 @@ using System.ServiceModel.Channels;
 
 using CheckUpBE;
 
-using URF.R300.CardDriver;
-using URF.R300.CardDriver.Protocol;
 using Websharp.Data;
 
 
