@@ -43,9 +43,10 @@ namespace CheckUpInterFace
                 }
                 else
                 {
-                    // If the log folder does not exist yet, this call only creates it and the text
-                    // is not written. Later calls write normally.
+                    // If the log folder does not exist yet, it is created and the text is then
+                    // written into it.
                     Directory.CreateDirectory(dir);
+                    SaveLog(text, fileName);
                 }
             }
             catch (Exception ex)

@@ -390,8 +390,8 @@ namespace CheckUpInterFace
 
         /// <summary>
         /// Pay types 1 and 3 insert one HIS order per item row. Other pay types withdraw the same
-        /// orders. Only the last row's error survives the loop, so an earlier failure can be masked
-        /// by a later success, though every failure is logged.
+        /// orders. Every row's error is kept, so a failed row is reported even when a later one
+        /// succeeds, and every failure is logged.
         /// </summary>
         public string OutputPersonMoneyInfo(int table_Record_Id, int p_pay_kind_id, int p_PAY_TYPE_ID)
         {
@@ -422,7 +422,7 @@ namespace CheckUpInterFace
                     // The apply code is the exam number followed by the item id, for example
                     // "T1001" plus "25" gives "T100125". DeleteInterface rebuilds the same key, so
                     // both sides must keep this format.
-                    err = InsertInterface(Type, temp_table.Rows[i]["体检号"].ToString().Trim() + temp_table.Rows[i]["组合id"].ToString().Trim(),
+                    err += InsertInterface(Type, temp_table.Rows[i]["体检号"].ToString().Trim() + temp_table.Rows[i]["组合id"].ToString().Trim(),
                                              temp_table.Rows[i]["体检号"].ToString().Trim(), temp_table.Rows[i]["姓名"].ToString().Trim(), temp_table.Rows[i]["性别"].ToString().Trim(),
                                              temp_table.Rows[i]["年龄"].ToString().Trim(), temp_table.Rows[i]["科室名称"].ToString().Trim(), temp_table.Rows[i]["申请医生"].ToString().Trim(),
                                              temp_table.Rows[i]["组合id"].ToString().Trim(), temp_table.Rows[i]["组合名称"].ToString().Trim(), temp_table.Rows[i]["组合名称"].ToString().Trim(), Convert.ToDecimal(temp_table.Rows[i]["金额"].ToString().Trim()), temp_table.Rows[i]["科室名称"].ToString().Trim(), "");
@@ -451,7 +451,7 @@ namespace CheckUpInterFace
                         Type = 1;
                     }
                     
-                    err = DeleteInterface(Type, temp_table.Rows[i]["体检号"].ToString().Trim() + temp_table.Rows[i]["组合id"].ToString().Trim());
+                    err += DeleteInterface(Type, temp_table.Rows[i]["体检号"].ToString().Trim() + temp_table.Rows[i]["组合id"].ToString().Trim());
                 }
                 // The message says "insert" even on the delete path.
                 if (!err.Equals(""))
@@ -576,6 +576,7 @@ namespace CheckUpInterFace
             catch (Exception e)
             {
                 BusessTools.SaveLog("异常原因：" + e.Message + e.Source + e.TargetSite + "\r\n", "Error_PhysicalApply_Delete");
+                return "HIS接口失败!请查询日志";
             }
             finally
             {

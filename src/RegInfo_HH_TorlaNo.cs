@@ -450,7 +450,7 @@ namespace CheckUpInterFace
                     // The apply code is 体检号 followed directly by 组合id, for example T001 and 25
                     // give T00125. DeleteInterface must receive the same concatenation to find the
                     // row.
-                    errString = this.InsertInterface(applyType,
+                    errString += this.InsertInterface(applyType,
                      dtMoneyInfo.Rows[i]["体检号"].ToString().Trim() + dtMoneyInfo.Rows[i]["组合id"].ToString().Trim(), //f_ApplyCode 
                      dtMoneyInfo.Rows[i]["体检号"].ToString().Trim(),//f_PhysicalNum 
                      dtMoneyInfo.Rows[i]["姓名"].ToString().Trim(),//f_PatientName 
@@ -466,8 +466,8 @@ namespace CheckUpInterFace
                      "");//f_SpecimenType
                 }
 
-                // errString is overwritten on every row, so only the last row's result decides
-                // this message. Earlier failures appear only in the log written by
+                // errString gathers every row's result, so a failed row decides this message even
+                // when a later one succeeds. The details are in the log written by
                 // InsertInterface.
                 if (!errString.Trim().Equals(""))
                 {
@@ -495,7 +495,7 @@ namespace CheckUpInterFace
                     {
                         applyType = 1;
                     }
-                    errString = this.DeleteInterface(applyType,dtMoneyInfo.Rows[i]["体检号"].ToString().Trim()+ dtMoneyInfo.Rows[i]["组合id"].ToString().Trim());
+                    errString += this.DeleteInterface(applyType,dtMoneyInfo.Rows[i]["体检号"].ToString().Trim()+ dtMoneyInfo.Rows[i]["组合id"].ToString().Trim());
                 }
                 if (!errString.Trim().Equals(""))
                 {
@@ -702,9 +702,9 @@ namespace CheckUpInterFace
             }
             catch (System.Exception err)
             {
-                // An exception is only logged. The method still returns "", so the caller cannot
-                // tell it apart from a successful delete.
+                // An exception is logged and reported as a failed delete.
                 BusessTools.SaveLog("异常原因：" + err.Message +err.Source+err.TargetSite+ "\r\n", "Error_PhysicalApply_Delete");
+                return "HIS接口失败!请查询日志";
             }
             finally
             {
