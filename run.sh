@@ -35,10 +35,16 @@ start_db() {
     done
 }
 
-# The hospital's systems: patient API, SOAP services and HL7 route on 127.0.0.1.
+# The hospital's systems: patient API, SOAP services and HL7 route on 127.0.0.1; "fresh" restarts
+# the one this script started, so that it holds nothing yet.
 start_platform() {
+    pidfile=/tmp/checkupinterface-platform.pid
+    if [ "${1:-}" = fresh ] && [ -f $pidfile ] && kill "$(cat $pidfile)" 2>/dev/null; then
+        while (echo >/dev/tcp/127.0.0.1/$PLATFORM_PORT) 2>/dev/null; do sleep 0.2; done
+    fi
     if ! (echo >/dev/tcp/127.0.0.1/$PLATFORM_PORT) 2>/dev/null; then
         nohup mono stubs/HisPlatform/bin/Debug/net48/HisPlatform.exe $PLATFORM_PORT >>/tmp/checkupinterface-platform.log 2>&1 &
+        echo $! >$pidfile
         for _ in $(seq 50); do (echo >/dev/tcp/127.0.0.1/$PLATFORM_PORT) 2>/dev/null && return; sleep 0.2; done
         echo "platform stand-in did not start"; exit 1
     fi
@@ -47,7 +53,7 @@ start_platform() {
 case "${1:-}" in
     build) build ;;
     test)
-        build; start_db fresh; start_platform
+        build; start_db fresh; start_platform fresh
         dir=tests/bin/Debug/net48
         runner=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net48
         cp -r "$runner"/* $dir/

@@ -625,11 +625,11 @@ namespace CheckUpInterFace
                         string result = Client.OpenApplication(rep_doc_order_xml);
                         string crm = GetReturnResultByXML(result);
                         LogerHelper.InfoLog("\r\n检查申请单发送结果：\r\n" + rep_doc_order_xml + "\r\n 返回结果：\r\n" + result);
-                        // On the cancel path, a failed exam reply is only logged and the loop goes
-                        // on. A failed lab reply throws below, which stops the remaining items
-                        // while earlier ones stay sent.
+                        // A failed exam or lab reply throws, which stops the remaining items while
+                        // earlier ones stay sent.
                         if (crm != "平台解析成功")
                         {
+                            throw new Exception("检查申请单发送异常：" + crm);
                         }
                     }
                     #endregion
@@ -640,7 +640,7 @@ namespace CheckUpInterFace
                     {
                         rep_doc_order_xml = jianYanShenQingDanStr.Replace("@create_time", errorBE.create_time).Replace("@operation_mode", errorBE.operation_mode).Replace("@ccode", errorBE.ccode)
               .Replace("@barcode", errorBE.barcode).Replace("@sfz", errorBE.sfz).Replace("@name", errorBE.name).Replace("@phone", errorBE.phone)
-              .Replace("@sex_id", errorBE.sex_id).Replace("@sex_name", errorBE.sex_name)
+              .Replace("@sex_id", errorBE.sex_id).Replace("@nation_type_code", errorBE.nation_type_code).Replace("@sex_name", errorBE.sex_name)
               .Replace("@birthday", errorBE.birthday).Replace("@age", errorBE.age).Replace("@address", errorBE.address)
               .Replace("@groupcode", errorBE.groupcode).Replace("@groupname", errorBE.groupname).Replace("@create_by_code", errorBE.create_by_code)
               .Replace("@create_by_name", errorBE.create_by_name).Replace("@person_meal_id", "belbenix" + errorBE.person_meal_id.ToString()).Replace("@com_code", errorBE.com_code).Replace("@com_name", errorBE.com_name).Replace("@xc_barcode", errorBE.xc_barcode);
@@ -743,10 +743,8 @@ namespace CheckUpInterFace
                     string rep_doc_order_xml;
                     if (request_Type.Trim() == ("检查申请单"))
                     {
-                        // @nation_type_code appears twice in this chain. The second Replace finds
-                        // nothing left and has no effect.
                         rep_doc_order_xml = jianChaShenQingDanStr.Replace("@create_time", errorBE.create_time).Replace("@operation_mode", errorBE.operation_mode).Replace("@ccode", errorBE.ccode)
-             .Replace("@barcode", errorBE.barcode).Replace("@sfz", errorBE.sfz).Replace("@name", errorBE.name).Replace("@phone", errorBE.phone).Replace("@sex_id", errorBE.sex_id).Replace("@sex_name", errorBE.sex_name).Replace("@birthday", errorBE.birthday).Replace("@age", errorBE.age).Replace("@nation_type_code", errorBE.nation_type_code)
+             .Replace("@barcode", errorBE.barcode).Replace("@sfz", errorBE.sfz).Replace("@name", errorBE.name).Replace("@phone", errorBE.phone).Replace("@sex_id", errorBE.sex_id).Replace("@sex_name", errorBE.sex_name).Replace("@birthday", errorBE.birthday).Replace("@age", errorBE.age).Replace("@address", errorBE.address)
              .Replace("@groupcode", errorBE.groupcode).Replace("@groupname", errorBE.groupname).Replace("@create_by_code", errorBE.create_by_code)
              .Replace("@create_by_name", errorBE.create_by_name).Replace("@person_meal_id", "belbenix" + errorBE.person_meal_id.ToString()).Replace("@com_code", errorBE.com_code).Replace("@com_name", errorBE.com_name).Replace("@xc_barcode", errorBE.xc_barcode)
              .Replace("@com_ks_code", errorBE.com_ks_code).Replace("@com_ks_name", errorBE.com_ks_name).Replace("@nation_type_code", errorBE.nation_type_code)
@@ -812,6 +810,7 @@ namespace CheckUpInterFace
                 // carries the values as they were when first built.
                 string request_Type = errorBE.request_Type;
                 string rep_doc_order_xml;
+                string doneSql = "update INTERFACE_SEND_ERROR t set t.IS_DONE=1 where t.person_meal_id=" + errorBE.person_meal_id;
                 if (request_Type.Trim() == ("检查申请单"))
                 {
                     rep_doc_order_xml = jianChaShenQingDanStr.Replace("@create_time", errorBE.create_time).Replace("@operation_mode", errorBE.operation_mode).Replace("@ccode", errorBE.ccode)
@@ -833,6 +832,7 @@ namespace CheckUpInterFace
                     {
                         throw new Exception("检查申请单发送异常：" + crmjcsqd);
                     }
+                    new OracleQueryBF().execSql(doneSql);
                 }
                 #endregion
                 #region 发送检验申请单
@@ -853,10 +853,9 @@ namespace CheckUpInterFace
                     }
                     else
                     {
-                        // Only a successful lab resend marks records done. It marks every
-                        // INTERFACE_SEND_ERROR row with the same person_meal_id, while a
-                        // successful exam resend updates nothing.
-                        new OracleQueryBF().execSql("update INTERFACE_SEND_ERROR t set t.IS_DONE=1 where t.person_meal_id=" + errorBE.person_meal_id);
+                        // A successful resend, exam or lab, marks every INTERFACE_SEND_ERROR row
+                        // with the same person_meal_id done.
+                        new OracleQueryBF().execSql(doneSql);
                     }
                 }
                 #endregion
