@@ -20,7 +20,7 @@ namespace HisPlatform
         readonly Dictionary<string, string> orders = new Dictionary<string, string>();
         readonly Dictionary<string, decimal> charges = new Dictionary<string, decimal>();
         readonly string feeFile;
-        int lastId;
+        readonly Dictionary<string, int> lastIds = new Dictionary<string, int>();
 
         public Hl7Route(string feeFile)
         {
@@ -42,7 +42,10 @@ namespace HisPlatform
 
         string NewId(string prefix)
         {
-            return prefix + (++lastId).ToString("D6");
+            int last;
+            lastIds.TryGetValue(prefix, out last);
+            lastIds[prefix] = ++last;
+            return prefix + last.ToString("D6");
         }
 
         public string Answer(string message)
@@ -92,8 +95,14 @@ namespace HisPlatform
                         string[] pid = Segment(segments, "PID");
                         if (Component(Field(pid, 5), 0) == "" || Component(Field(pid, 3), 4) == "")
                             throw new Refusal("姓名和身份证不能为空");
-                        Person person = new Person { HisId = NewId("H"), OutpatientNo = NewId("MZ"), Pid = pid };
-                        persons.Add(person);
+                        // a person already registered under that id card keeps his ids
+                        Person person = persons.FirstOrDefault(p => Component(Field(p.Pid, 3), 4) == Component(Field(pid, 3), 4));
+                        if (person == null)
+                        {
+                            person = new Person { HisId = NewId("H"), OutpatientNo = NewId("MZ") };
+                            persons.Add(person);
+                        }
+                        person.Pid = pid;
                         Console.WriteLine("registered " + person.HisId + " " + person.OutpatientNo + " " + Field(pid, 5));
                         return "|2002^" + person.HisId + "^^" + person.OutpatientNo;
                     }
