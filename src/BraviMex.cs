@@ -1859,7 +1859,7 @@ namespace CheckUpInterFace
                 strType[8] = keShiCodeAndName;
 
 
-                DataTable dtPerComMeal = Ofun.GetTable(@"select t.person_meal_id, t.com_id, c.com_name,c.key, t.applyid ,w.use_key,w.real_name from tj_person_meal t , jb_worker_lst w, tc_com c  where t.com_id = c.com_id and t.create_by = w.worker_id   and t.reg_id =  " + reg_id + " and t.com_id in (" + ToIdList(payComIDs) + ")");
+                DataTable dtPerComMeal = Ofun.GetTable(@"select t.person_meal_id, t.com_id, c.com_name,c.key, t.applyid ,w.use_key,w.real_name from tj_person_meal t , jb_worker_lst w, tc_com c  where t.com_id = c.com_id and t.create_by = w.worker_id   and t.reg_id =  " + reg_id + " and t.com_id in (select com_id from sf_check_pay_com where check_pay_com_id in (" + ToIdList(payComIDs) + "))");
                 DataTable dtPay = Ofun.GetTable("select * from V_SF_CHECK_PAY_COM where check_pay_com_id  in (" + ToIdList(payComIDs) + ")");
                 for (int i = 0; i < dtPay.Rows.Count; i++)
                 {
@@ -1978,6 +1978,10 @@ namespace CheckUpInterFace
                 {
                     return errorReturn;
                 }
+                if (returnMessage == "空费")
+                {
+                    continue;
+                }
                 string ks_Code = "";
                 string dawCode = "";
                 decimal sy_price = new decimal(0.00);
@@ -2016,8 +2020,8 @@ namespace CheckUpInterFace
                 Ofun.execSql(@"update SF_CHECK_PAY_COM set INTERFACE_PLACE = '" + placeSegment + "' where CHECK_PAY_COM_ID = " + checkPayComIDT + "");
                 // Only the FT2 lines built here are appended to the caller's header. So
                 // sendStrHead must already hold the MSH, PID, PV1 and FT1 segments, ending with
-                // PV1 followed by "\r" and the FT1 segment. Unlike the other charge paths, a "空费"
-                // reply is not skipped here. That reply still goes through the D05/D06 loop.
+                // PV1 followed by "\r" and the FT1 segment. As on the other charge paths, a "空费"
+                // reply was skipped above.
                 sendChargeStr = sendStrHead + sendStrBody;
                 LogerHelper.DebugLog("\r\n" + sendChargeStr);
                 string stringResult1 = CommonAccess.WebApiHelper.HttpApiHL7(url, sendChargeStr);
