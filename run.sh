@@ -39,7 +39,8 @@ start_db() {
 # the one this script started, so that it holds nothing yet.
 start_platform() {
     pidfile=/tmp/checkupinterface-platform.pid
-    if [ "${1:-}" = fresh ] && [ -f $pidfile ] && kill "$(cat $pidfile)" 2>/dev/null; then
+    if [ "${1:-}" = fresh ] && [ -f $pidfile ] && grep -qs HisPlatform "/proc/$(cat $pidfile)/cmdline" \
+        && kill "$(cat $pidfile)"; then
         while (echo >/dev/tcp/127.0.0.1/$PLATFORM_PORT) 2>/dev/null; do sleep 0.2; done
     fi
     if ! (echo >/dev/tcp/127.0.0.1/$PLATFORM_PORT) 2>/dev/null; then
