@@ -8,6 +8,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using CheckUpInterFace;
+using Websharp.Data;
 
 static class Program
 {
@@ -101,7 +102,12 @@ static class Program
         if (type.IsPrimitive || type == typeof(decimal)) return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         // An entity comes from its stored row: table <Name less BE>, key <table>_id.
         string table = type.Name.Substring(0, type.Name.Length - 2);
-        DataTable dt = new OracleQueryBF().GetTable("select * from " + table + " where " + table + "_id = " + int.Parse(value));
+        QueryParameterCollection key = new QueryParameterCollection();
+        key.Add("id", int.Parse(value), DbType.Int32);
+        OracleDataAccess data = new OracleDataAccess();
+        data.Open();
+        DataTable dt = data.ExecuteDataset(CommandType.Text, "select * from " + table + " where " + table + "_id = :id", key).Tables[0];
+        data.Close();
         object entity = Activator.CreateInstance(type);
         foreach (PropertyInfo p in type.GetProperties())
             if (dt.Columns.Contains(p.Name) && dt.Rows[0][p.Name] != DBNull.Value)
