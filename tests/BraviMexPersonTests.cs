@@ -19,9 +19,8 @@ namespace CheckUpInterFace.Tests
             Sample.Person(n, checkedIn: checkedIn);
             BraviMex adapter = Adapter();
             adapter.Kh_client = new Kh_clientBE { Cid = n, Ccode = "C" + n, Name = "张三", Sex_id = 1, Birthday = new DateTime(1980, 5, 3), Modify_by = 6, ZhiYe = "教师", GongZuoDanWei = "星光公司", Mobile_code = "13800000000" };
-            adapter.Kh_client_info = new Kh_client_infoBE { Identity_card = "1101" + n + DateTime.Now.Ticks, Group_id = 5, Country_type_id = 1, Nation_type_id = 1, Marriage_type_id = 2, Address = "北京" };
+            adapter.Kh_client_info = new Kh_client_infoBE { Identity_card = "1101" + n, Group_id = 5, Country_type_id = 1, Nation_type_id = 1, Marriage_type_id = 2, Address = "北京" };
             Assert.Equal("", adapter.OutputPersonBaseInfo2());
-            Db.Exam("update kh_client set identity_card = {0} where cid = {1}", adapter.Kh_client_info.Identity_card, n);
             return Db.ExamTable("select * from kh_client where cid = {0}", n).Rows[0];
         }
 
