@@ -59,9 +59,8 @@ namespace CheckUpInterFace.Tests
                     '156', '中国', '北京', '5', '星光公司', 'ZL001', '胸部CT', 'FS01', '放射科', '二楼', 'B905', 'X101', m, '01',
                     '入职体检', 'doc6', '王医生'
                 from (values ('检查申请单', 9051), ('检验申请单', 9052)) v(k, m)");
-            foreach (var row in Db.ExamTable("select * from interface_send_error where person_meal_id in (9051, 9052)").Rows)
+            foreach (System.Data.DataRow r in Db.ExamTable("select * from interface_send_error where person_meal_id in (9051, 9052)").Rows)
             {
-                System.Data.DataRow r = (System.Data.DataRow)row;
                 Interface_Send_ErrorBE record = new Interface_Send_ErrorBE();
                 foreach (var p in typeof(Interface_Send_ErrorBE).GetProperties())
                     p.SetValue(record, p.PropertyType == typeof(int) ? (object)(int)r[p.Name] : r[p.Name].ToString());
