@@ -340,10 +340,10 @@ namespace CheckUpInterFace
         {
             OracleQueryBF Ofun = new OracleQueryBF();
             int marryID;
-            // Reads the second "^" component: "10" maps to 61, "90" maps to 81, and anything else
-            // maps to 2. A value without "^" throws IndexOutOfRangeException.
+            // Reads the first "^" component, the code Get7Marriage writes: "10" maps to 61, "90"
+            // maps to 81, and anything else maps to 2. A value without "^" is read whole.
             string[] marrya = marry7.Split('^');
-            switch (marrya[1].ToString().Trim())
+            switch (marrya[0].ToString().Trim())
             {
                 case "10":
                     marryID = 61;

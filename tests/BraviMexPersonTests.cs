@@ -14,12 +14,12 @@ namespace CheckUpInterFace.Tests
         }
 
         /// <summary>Client n of the sample, registered at the platform through OutputPersonBaseInfo2.</summary>
-        public static DataRow Register(int n, bool checkedIn = true)
+        public static DataRow Register(int n, bool checkedIn = true, int marriageTypeId = 2)
         {
             Sample.Person(n, checkedIn: checkedIn);
             BraviMex adapter = Adapter();
             adapter.Kh_client = new Kh_clientBE { Cid = n, Ccode = "C" + n, Name = "张三", Sex_id = 1, Birthday = new DateTime(1980, 5, 3), Modify_by = 6, ZhiYe = "教师", GongZuoDanWei = "星光公司", Mobile_code = "13800000000" };
-            adapter.Kh_client_info = new Kh_client_infoBE { Identity_card = "1101" + n, Group_id = 5, Country_type_id = 1, Nation_type_id = 1, Marriage_type_id = 2, Address = "北京" };
+            adapter.Kh_client_info = new Kh_client_infoBE { Identity_card = "1101" + n, Group_id = 5, Country_type_id = 1, Nation_type_id = 1, Marriage_type_id = marriageTypeId, Address = "北京" };
             Assert.Equal("", adapter.OutputPersonBaseInfo2());
             return Db.ExamTable("select * from kh_client where cid = {0}", n).Rows[0];
         }
@@ -51,7 +51,7 @@ namespace CheckUpInterFace.Tests
         [Fact]
         public void UpdateClinetMangerFromHisFindsAPersonByIdCardAndNameOrByOutpatientNo()
         {
-            DataRow client = Register(702);
+            DataRow client = Register(702, marriageTypeId: 61);
             BraviMex byCard = Query("4", "张三", client["identity_card"].ToString(), null);
             Assert.True(byCard.IsPersonExist);
             Assert.Equal(client["hisid"], byCard.Kh_client.HisID);
@@ -59,10 +59,12 @@ namespace CheckUpInterFace.Tests
             Assert.Equal(new DateTime(1980, 5, 3), byCard.Kh_client.Birthday);
             Assert.Equal(1, byCard.Kh_client.Sex_id);
             Assert.Equal(7303, byCard.Kh_client_info.Group_id);
+            Assert.Equal(61, byCard.Kh_client_info.Marriage_type_id);
 
             BraviMex byOutpatientNo = Query("1", "", "", client["outpatientno"].ToString());
             Assert.True(byOutpatientNo.IsPersonExist);
             Assert.Equal(client["identity_card"], byOutpatientNo.Kh_client_info.Identity_card);
+            Assert.Equal(61, byOutpatientNo.Kh_client_info.Marriage_type_id);
 
             Assert.False(Query("4", "李四", client["identity_card"].ToString(), null).IsPersonExist);
         }
