@@ -1033,7 +1033,7 @@ namespace CheckUpInterFace
                     stringResult = CommonAccess.WebApiHelper.HttpApiHL7(url, sendStr1);
                     LogerHelper.DebugLog("\r\n  登记返回：" + stringResult);
                     string[] strResultArr = stringResult.Split('\r');
-                    if (strResultArr.Length == 1)//异常了
+                    if (strResultArr.Length == 1 || strResultArr[1].Split('|')[1].Trim() != "AA")//异常了
                     {
                         insertLotToDatBase("访问平台登记失败AE！发送信息" + sendStr1 + "\r\n 返回消息" + stringResult);
                         LogerHelper.DebugLog("\r\n平台体检登记失败AE，返回消息+ " + stringResult + "\r\n" + sendStr1);
@@ -1046,12 +1046,6 @@ namespace CheckUpInterFace
                         string[] segmentArra = strResultMsa.Split('|');
                         LogerHelper.DebugLog("\r\n 值0" + segmentArra[0].ToString());
                         string strResultCode = segmentArra[1].ToString().Trim();
-                        if (strResultCode != "AA")
-                        {
-                            insertLotToDatBase("访问平台登记失败AE！发送信息" + sendStr1 + "\r\n 返回消息" + stringResult);
-                            LogerHelper.DebugLog("\r\n平台体检登记失败AE，返回消息+ " + stringResult + "\r\n" + sendStr1);
-                            return "平台体检登记失败AE！返回消息" + stringResult;
-                        }
                         // Component 2 of field 3 of the reply's second segment is stored as
                         // tj_regist.emp_nature. Only an AA reply reaches this step.
                         string empNatureID = getValue(stringResult, 3, 2);//患者就诊ID
