@@ -48,13 +48,13 @@ namespace CheckUpInterFace
                 {
                     cardMoney = "0";
                 }
+                // A non-numeric amount throws FormatException here, before the card number is
+                // written, and the catch does not handle it. Only URFException is caught.
+                Decimal money = Convert.ToDecimal(cardMoney);
                 // The card number is written before any value. If the top-up below fails, the card
                 // exists with no balance and the operator is told to top it up on the recharge
                 // screen.
                 urf.Write(cardNo);
-                // A non-numeric amount throws FormatException here, and the catch does not handle
-                // it. Only URFException is caught.
-                Decimal money = Convert.ToDecimal(cardMoney);
                 if (money >= 0)
                 {
                     // Rounding to two decimals first keeps the cents conversion exact. For
@@ -106,7 +106,7 @@ namespace CheckUpInterFace
 
             try
             {
-                Int64 outMoney;
+                Decimal outMoney;
                 Decimal card_write_money;
                 Int64 outWrite;
                 // Pay types 1 and 3 charge the card. Every other type adds the amount back as a
@@ -115,16 +115,16 @@ namespace CheckUpInterFace
                 {
 
                     outMoney = urf.ReadValue();
-                    // ReadValue is in cents. Integer division drops the cents, so 1999 cents
-                    // compares as 19 yuan.
+                    // ReadValue is in cents. Decimal division keeps them, so 1999 cents
+                    // compares as 19.99 yuan.
                     if (outMoney > 0)
                     {
                         outMoney = outMoney / 100;
                     }
 
-                    // The balance must be strictly greater than the charge. A balance exactly
-                    // equal to the amount due is reported as insufficient.
-                    if (outMoney - receivable > 0)
+                    // The balance must cover the charge. A balance exactly equal to the amount
+                    // due is enough.
+                    if (outMoney - receivable >= 0)
                     {
 
                         card_write_money = Math.Round(receivable, 2);
@@ -192,11 +192,10 @@ namespace CheckUpInterFace
                 System.Windows.Forms.MessageBox.Show("请放入卡片");
                 _cardMoney = urf.Read();
                 Int64 init_money = urf.ReadValue();
-                // Integer division truncates the cents, so both the value returned and the value
-                // shown are whole yuan.
-                init_money = init_money / 100;
-                card_money = init_money;
-                System.Windows.Forms.MessageBox.Show("卡内实际金额为：" + init_money.ToString() + " ，请与保存的金额进行核对!");
+                // The value returned is whole yuan, as the Int64 carries it; the value shown keeps
+                // the cents.
+                card_money = init_money / 100;
+                System.Windows.Forms.MessageBox.Show("卡内实际金额为：" + (init_money / 100m).ToString() + " ，请与保存的金额进行核对!");
                 return _cardMoney;
             }
             catch (URFException exp)
@@ -248,9 +247,9 @@ namespace CheckUpInterFace
                 {
                     card_money = Math.Abs(card_money);
                     // kardMoney is the balance the caller supplies, in whole yuan as ReadCard
-                    // returns it, and is not re-read from the card. The deduction must be strictly
-                    // smaller than it.
-                    if (kardMoney > card_money)
+                    // returns it, and is not re-read from the card. The deduction must not be
+                    // larger than it.
+                    if (kardMoney >= card_money)
                     {
                         card_money = Math.Round(card_money, 2);
                         // Example: "-20.5" gives 20.50, then 2050 cents for DecValue.

@@ -55,11 +55,17 @@ namespace CheckUpInterFace.Tests
         }
 
         [Fact]
-        public void WriteCardLeavesTheBalanceWhenTheChargeIsNotBelowIt()
+        public void WriteCardChargesUpToTheBalanceWithItsCentsAndLeavesItPastThat()
         {
-            PutCard("8800001\n5000");
+            PutCard("8800001\n1999");
             string err = "";
-            Assert.False(new CardInfo().WriteCard(1, 50m, ref err));
+            Assert.True(new CardInfo().WriteCard(1, 19.5m, ref err));
+            Assert.Equal("49", Card()[1]);
+            Assert.True(new CardInfo().WriteCard(1, 0.49m, ref err));
+            Assert.Equal("0", Card()[1]);
+            Assert.Equal("", err);
+            PutCard("8800001\n5000");
+            Assert.False(new CardInfo().WriteCard(1, 50.01m, ref err));
             Assert.Equal("此卡余额不足，请检查卡片！", err);
             Assert.Equal("5000", Card()[1]);
         }
@@ -94,7 +100,7 @@ namespace CheckUpInterFace.Tests
             Assert.Equal("9525", Card()[1]);
             Assert.True(MessageBoxes.Close(() => new CardInfo().AddValueCard("-15.25", 95), out shown));
             Assert.Equal("8000", Card()[1]);
-            Assert.False(MessageBoxes.Close(() => new CardInfo().AddValueCard("-80", 80), out shown));
+            Assert.False(MessageBoxes.Close(() => new CardInfo().AddValueCard("-80.01", 80), out shown));
             Assert.Equal("8000", Card()[1]);
         }
     }
