@@ -788,8 +788,8 @@ namespace CheckUpInterFace
                 {
                     hisCardCodeStr = HisCardCode.Trim();
                 }
-                string queryName = ClinetName.Trim();
-                string querySFZ = Sfz.Trim();
+                string queryName = (ClinetName ?? "").Trim();
+                string querySFZ = (Sfz ?? "").Trim();
                 LogHelper.LogerHelper.DebugLog("1001查询开始：姓名" + queryName + "身份证" + Sfz);
                 // Ctype "4" needs both name and ID card. Ctype "1" queries by card number only
                 // when HisCardCode is non-empty. Any other value sends the header with no QRD
@@ -2050,9 +2050,9 @@ namespace CheckUpInterFace
                 int reg_id = Convert.ToInt32(dr["reg_id"]);
                 int cid = Convert.ToInt32(dr["cid"]);
                 string pidAndPV1 = GetPID(cid) + GetPV(cid, reg_id);
-                // The header is built once, so every cancellation in this call shares one MSH-10
+                // The header is built for each cancellation below, so each has its own MSH-10
                 // control ID.
-                string sendCancelChargeStr = getHeadStr("EXS_E02", "3002") + pidAndPV1 + "\r";
+                string sendCancelChargeStr = pidAndPV1 + "\r";
                 DataTable dtPay = Ofun.GetTable("select * from V_SF_CHECK_PAY_COM where check_pay_com_id  in (" + ToIdList(payComIDs) + ")");
                 for (int i = 0; i < dtPay.Rows.Count; i++)
                 {
@@ -2067,7 +2067,7 @@ namespace CheckUpInterFace
                     strType[4] = dtPay.Rows[i]["interface_code"].ToString();
                     strType[7] = dr["USE_KEY"].ToString() + "^" + dr["REAL_NAME"].ToString();
                     strType[8] = keShiCodeAndName;
-                    string senCharge = sendCancelChargeStr + Get7FormatStr(strType);
+                    string senCharge = getHeadStr("EXS_E02", "3002") + sendCancelChargeStr + Get7FormatStr(strType);
                     LogerHelper.DebugLog("\r\n 取消收费发送" + senCharge);
                     string stringResult1 = CommonAccess.WebApiHelper.HttpApiHL7(url, senCharge);
                     LogerHelper.DebugLog("\r\n 取消收费返回" + stringResult1);
@@ -2158,10 +2158,15 @@ namespace CheckUpInterFace
             ps["p_flag"].Size = 100;
 
             db.Open();
-            int intRows = db.ExecuteNonQuery(CommandType.StoredProcedure, "ins_jb_log", ps);
-            flag = ps["p_flag"].Value.ToString();
-
-            db.Close();
+            try
+            {
+                int intRows = db.ExecuteNonQuery(CommandType.StoredProcedure, "ins_jb_log", ps);
+                flag = ps["p_flag"].Value.ToString();
+            }
+            finally
+            {
+                db.Close();
+            }
             // A non-"0" flag only sets errString. No exception is thrown.
             if (flag != "0")
             {

@@ -61,7 +61,7 @@ namespace CheckUpInterFace.Tests
             Assert.Equal(7303, byCard.Kh_client_info.Group_id);
             Assert.Equal(61, byCard.Kh_client_info.Marriage_type_id);
 
-            BraviMex byOutpatientNo = Query("1", "", "", client["outpatientno"].ToString());
+            BraviMex byOutpatientNo = Query("1", null, null, client["outpatientno"].ToString());
             Assert.True(byOutpatientNo.IsPersonExist);
             Assert.Equal(client["identity_card"], byOutpatientNo.Kh_client_info.Identity_card);
             Assert.Equal(61, byOutpatientNo.Kh_client_info.Marriage_type_id);
@@ -75,7 +75,7 @@ namespace CheckUpInterFace.Tests
             BraviMex adapter = Adapter();
             adapter.Ctype = "4";
             adapter.ClinetName = "张三";
-            adapter.Sfz = "";
+            adapter.Sfz = null;
             Assert.Equal("查询客户信息，需要填写身份证和姓名!请确认后再查询！", adapter.UpdateClinetMangerFromHis());
         }
 
