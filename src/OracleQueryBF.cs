@@ -37,13 +37,13 @@ namespace CheckUpInterFace
             return Convert.ToInt32(GetScalar(sql));
         }
 
-        public int execSql(string sql)
+        public int execSql(string sql, QueryParameterCollection parameters = null)
         {
             OracleDataAccess data = new OracleDataAccess();
             try
             {
                 data.Open();
-                return data.ExecuteNonQuery(CommandType.Text, sql, null);
+                return data.ExecuteNonQuery(CommandType.Text, sql, parameters);
             }
             finally
             {

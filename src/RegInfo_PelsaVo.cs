@@ -810,7 +810,10 @@ namespace CheckUpInterFace
                 // carries the values as they were when first built.
                 string request_Type = errorBE.request_Type;
                 string rep_doc_order_xml;
-                string doneSql = "update INTERFACE_SEND_ERROR t set t.IS_DONE=1 where t.person_meal_id=" + errorBE.person_meal_id;
+                string doneSql = "update INTERFACE_SEND_ERROR t set t.IS_DONE=1 where t.person_meal_id=" + errorBE.person_meal_id + " and t.request_type = :request_type and t.operation_mode = :operation_mode";
+                QueryParameterCollection doneArgs = new QueryParameterCollection();
+                doneArgs.Add("request_type", request_Type, DbType.String);
+                doneArgs.Add("operation_mode", errorBE.operation_mode, DbType.String);
                 if (request_Type.Trim() == ("检查申请单"))
                 {
                     rep_doc_order_xml = jianChaShenQingDanStr.Replace("@create_time", errorBE.create_time).Replace("@operation_mode", errorBE.operation_mode).Replace("@ccode", errorBE.ccode)
@@ -832,7 +835,7 @@ namespace CheckUpInterFace
                     {
                         throw new Exception("检查申请单发送异常：" + crmjcsqd);
                     }
-                    new OracleQueryBF().execSql(doneSql);
+                    new OracleQueryBF().execSql(doneSql, doneArgs);
                 }
                 #endregion
                 #region 发送检验申请单
@@ -853,9 +856,9 @@ namespace CheckUpInterFace
                     }
                     else
                     {
-                        // A successful resend, exam or lab, marks every INTERFACE_SEND_ERROR row
-                        // with the same person_meal_id done.
-                        new OracleQueryBF().execSql(doneSql);
+                        // A successful resend, exam or lab, marks the INTERFACE_SEND_ERROR rows of
+                        // the same person_meal_id, request type and operation mode done.
+                        new OracleQueryBF().execSql(doneSql, doneArgs);
                     }
                 }
                 #endregion

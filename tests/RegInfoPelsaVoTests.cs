@@ -55,11 +55,11 @@ namespace CheckUpInterFace.Tests
                     sex_name, birthday, age, nation_type_code, marriage_code, country_code, country_name, address, groupcode,
                     groupname, com_code, com_name, com_ks_code, com_ks_name, ks_address, barcode, xc_barcode, person_meal_id,
                     check_type_code, check_type_name, create_by_code, create_by_name)
-                select k, 'new', '20261214000000', 'C905', '1101905', '张三', '138', '1', '男', '19800503000000', '46', '01', '20',
+                select k, o, '20261214000000', 'C905', '1101905', '张三', '138', '1', '男', '19800503000000', '46', '01', '20',
                     '156', '中国', '北京', '5', '星光公司', 'ZL001', '胸部CT', 'FS01', '放射科', '二楼', 'B905', 'X101', m, '01',
                     '入职体检', 'doc6', '王医生'
-                from (values ('检查申请单', 9051), ('检验申请单', 9052)) v(k, m)");
-            foreach (System.Data.DataRow r in Db.ExamTable("select * from interface_send_error where person_meal_id in (9051, 9052)").Rows)
+                from (values ('检查申请单', 'new', 9051), ('检验申请单', 'new', 9052), ('检验申请单', 'delete', 9052)) v(k, o, m)");
+            foreach (System.Data.DataRow r in Db.ExamTable("select * from interface_send_error where person_meal_id in (9051, 9052) and operation_mode = 'new'").Rows)
             {
                 Interface_Send_ErrorBE record = new Interface_Send_ErrorBE();
                 foreach (var p in typeof(Interface_Send_ErrorBE).GetProperties())
