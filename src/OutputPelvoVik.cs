@@ -587,7 +587,7 @@ namespace CheckUpInterFace
 
         /// <summary>
         /// Pay kind 1 reads the personal charge view and every other kind reads the group view,
-        /// both keyed by the charge number. The connection is not closed if the query throws.
+        /// both keyed by the charge number. The connection is closed even if the query throws.
         /// </summary>
         public DataTable GetMoneyInfo(int table_Record_Id, int p_pay_kind_id)
         {
@@ -606,17 +606,23 @@ namespace CheckUpInterFace
             DataSet ds = new DataSet();
             
             data.Open();
-            // queryArgs always holds one parameter here, so the parameterised branch is the one
-            // taken.
-            if (queryArgs.Count > 0)
+            try
             {
-                ds = data.ExecuteDataset(CommandType.Text, sql, queryArgs);
+                // queryArgs always holds one parameter here, so the parameterised branch is the
+                // one taken.
+                if (queryArgs.Count > 0)
+                {
+                    ds = data.ExecuteDataset(CommandType.Text, sql, queryArgs);
+                }
+                else
+                {
+                    ds = data.ExecuteDataset(CommandType.Text, sql);
+                }
             }
-            else
+            finally
             {
-                ds = data.ExecuteDataset(CommandType.Text, sql);
+                data.Close();
             }
-            data.Close();
             // Only the first result table is used. An empty table makes the loops above do nothing
             // and return an empty string.
             return ds.Tables[0];

@@ -739,18 +739,22 @@ namespace CheckUpInterFace
             parameters.Add("table_Record_Id", table_Record_Id, DbType.Int32);
             DataSet ds = new DataSet();
             da.Open();
-
-            // parameters always holds one entry here, so the first branch is the one taken.
-            if (parameters.Count > 0)
+            try
             {
-                ds = da.ExecuteDataset(CommandType.Text, tempStr, parameters);
+                // parameters always holds one entry here, so the first branch is the one taken.
+                if (parameters.Count > 0)
+                {
+                    ds = da.ExecuteDataset(CommandType.Text, tempStr, parameters);
+                }
+                else
+                {
+                    ds = da.ExecuteDataset(CommandType.Text, tempStr);
+                }
             }
-            else
+            finally
             {
-                ds = da.ExecuteDataset(CommandType.Text, tempStr);
+                da.Close();
             }
-
-            da.Close();
             // The query returns exactly one table; an empty result is a table with no rows, not
             // null.
             return ds.Tables[0];

@@ -26,6 +26,20 @@ namespace CheckUpInterFace.Tests
             return Db.His("select f_applytype || ' ' || f_itemname || ' ' || f_money from physical_apply where f_applycode = {0}", applyCode);
         }
 
+        /// <summary>The call, with the HIS's withdrawal procedure out of reach, so that calling it throws.</summary>
+        static string WithoutTheDeleteProcedure(Func<string> call)
+        {
+            Db.His("alter function p_physicalapply_delete rename to p_physicalapply_delete_away");
+            try
+            {
+                return call();
+            }
+            finally
+            {
+                Db.His("alter function p_physicalapply_delete_away rename to p_physicalapply_delete");
+            }
+        }
+
         [Fact]
         public void SendsEachTypedItemAsAnOrderAndWithdrawsThem()
         {
@@ -35,6 +49,8 @@ namespace CheckUpInterFace.Tests
             Assert.Equal("1 血常规 20", Order("T60126"));
             Assert.Null(Order("T60127"));
 
+            Assert.Equal("插入HIS接口有错误消息，请查看程序运行日志!", WithoutTheDeleteProcedure(() => Send(601, 2)));
+            Assert.NotNull(Order("T60125"));
             Assert.Equal("", Send(601, 2));
             Assert.Null(Order("T60125"));
             Assert.Null(Order("T60126"));
@@ -75,6 +91,12 @@ namespace CheckUpInterFace.Tests
             ICheckUp adapter = new InterFaceConfig().CheckUpConfig("RegInfo_Hh_TorlaNo");
             Assert.Equal("", adapter.OutputPersonMoneyInfo(604, 2, 1));
             Assert.Equal("2 胸部CT 180.5", Order("T60425"));
+            Assert.Equal("插入HIS接口有错误消息，请查看程序运行日志!", WithoutTheDeleteProcedure(() => adapter.OutputPersonMoneyInfo(604, 2, 2)));
+
+            Charge("jiekou_his_group_money_info", 605, "T605");
+            Db.His("insert into physical_apply (f_applytype, f_applycode) values (2, 'T60525')");
+            Assert.Equal("插入HIS接口有错误消息，请查看程序运行日志!", adapter.OutputPersonMoneyInfo(605, 2, 1));
+            Assert.Equal("1 血常规 20", Order("T60526"));
 
             Db.His("update physical_apply set f_applytype = 1 where f_applycode = 'T60425'");
             Assert.Equal("插入HIS接口有错误消息，请查看程序运行日志!", adapter.OutputPersonMoneyInfo(604, 2, 2));
