@@ -324,10 +324,10 @@ namespace CheckUpInterFace
             OracleQueryBF Ofun = new OracleQueryBF();
             return Ofun.GetScalar("select to_char(sysdate,'yyyymmddhh24miss') as currentDate from dual");
         }
-        private string GetWork_His_Code(string wokdID)
+        private string GetWork_His_Code(string workerID)
         {
             OracleQueryBF Ofun = new OracleQueryBF();
-            return Ofun.GetScalar("select use_key from jb_worker_lst where worker_id=" + wokdID);
+            return Ofun.GetScalar("select use_key from jb_worker_lst where worker_id=" + workerID);
         }
 
         private string GetGroupName(int groupid)
@@ -371,10 +371,10 @@ namespace CheckUpInterFace
         /// Local sex IDs 1, 2 and 3 map to platform codes 1, 2 and 9. Any other ID gives an empty
         /// PID-8.
         /// </summary>
-        private string Get7sex(int sixID)
+        private string Get7sex(int sexID)
         {
             string resultSex = "";
-            switch (sixID)
+            switch (sexID)
             {
                 case 1:
                     resultSex = "1^男";
@@ -1381,7 +1381,7 @@ namespace CheckUpInterFace
                                     continue;
                                 }
                                 string ks_Code = "";
-                                string dawCode = "";
+                                string quantity = "";
                                 decimal sy_price = new decimal(0.00);
                                 decimal sumPrice = new decimal(0.00);
                                 string okNumCode = "";//场次
@@ -1398,32 +1398,32 @@ namespace CheckUpInterFace
                                     }
                                     if (str1 == "D06")
                                     {
-                                        okNumCode = GetSegPlaceValue(segStr, 2); ;
+                                        okNumCode = GetSegPlaceValue(segStr, 2);
                                         sy_price = System.Convert.ToDecimal(GetSegPlaceValue(segStr, 3));
-                                        dawCode = GetSegPlaceValue(segStr, 4);
+                                        quantity = GetSegPlaceValue(segStr, 4);
                                         // The line amount is unit price × discount × quantity, in
                                         // decimal arithmetic. For example, a price of 12.50, a
                                         // discount of 0.8 and a quantity of 2 give 20.000, which
                                         // ToString sends as "20.000". A quantity that is not an
                                         // integer throws FormatException, and the whole charge
                                         // call ends in the catch block.
-                                        sumPrice = sy_price * discount * Convert.ToInt32(dawCode);
-                                        string[] V1strper1 = new string[11];
-                                        V1strper1[0] = "FT2";
+                                        sumPrice = sy_price * discount * Convert.ToInt32(quantity);
+                                        string[] ft2Segment = new string[11];
+                                        ft2Segment[0] = "FT2";
                                         segSubID = segSubID + 1;
                                         // INTERFACE_PLACE records one "\rFT2|n" marker per D06
                                         // line. Two priced lines give "\rFT2|1\rFT2|2". The
                                         // markers are numbered in the same order as the FT2-1 set
                                         // IDs sent below.
                                         placeSegment = placeSegment + "\rFT2|" + segSubID;
-                                        V1strper1[1] = segSubID.ToString();
-                                        V1strper1[2] = okNumCode;
-                                        V1strper1[3] = dawCode;
-                                        V1strper1[4] = sumPrice.ToString();
-                                        V1strper1[5] = ks_Code;
-                                        V1strper1[6] = getTime();
-                                        V1strper1[7] = V1strper1[6].ToString();
-                                        sendStrHead = sendStrHead + "\r" + Get7FormatStr(V1strper1);
+                                        ft2Segment[1] = segSubID.ToString();
+                                        ft2Segment[2] = okNumCode;
+                                        ft2Segment[3] = quantity;
+                                        ft2Segment[4] = sumPrice.ToString();
+                                        ft2Segment[5] = ks_Code;
+                                        ft2Segment[6] = getTime();
+                                        ft2Segment[7] = ft2Segment[6].ToString();
+                                        sendStrHead = sendStrHead + "\r" + Get7FormatStr(ft2Segment);
                                     }
                                 }
                                 //更新体检收费表中的place信息
@@ -1543,7 +1543,7 @@ namespace CheckUpInterFace
                                         continue;
                                     }
                                     string ks_Code = "";
-                                    string dawCode = "";
+                                    string quantity = "";
                                     decimal sy_price = new decimal(0.00);
                                     decimal sumPrice = new decimal(0.00);
                                     string okNumCode = "";//场次
@@ -1560,22 +1560,22 @@ namespace CheckUpInterFace
                                         }
                                         if (str1 == "D06")
                                         {
-                                            okNumCode = GetSegPlaceValue(segStr, 2); ;
+                                            okNumCode = GetSegPlaceValue(segStr, 2);
                                             sy_price = System.Convert.ToDecimal(GetSegPlaceValue(segStr, 3));
-                                            dawCode = GetSegPlaceValue(segStr, 4);
-                                            sumPrice = sy_price * discount * Convert.ToInt32(dawCode);
-                                            string[] V1strper1 = new string[11];
-                                            V1strper1[0] = "FT2";
+                                            quantity = GetSegPlaceValue(segStr, 4);
+                                            sumPrice = sy_price * discount * Convert.ToInt32(quantity);
+                                            string[] ft2Segment = new string[11];
+                                            ft2Segment[0] = "FT2";
                                             segSubID = segSubID + 1;
                                             placeSegment = placeSegment + "\rFT2|" + segSubID;
-                                            V1strper1[1] = segSubID.ToString();
-                                            V1strper1[2] = okNumCode;
-                                            V1strper1[3] = dawCode;
-                                            V1strper1[4] = sumPrice.ToString();
-                                            V1strper1[5] = ks_Code;
-                                            V1strper1[6] = getTime();
-                                            V1strper1[7] = V1strper1[6].ToString();
-                                            sendStrBody = sendStrBody + "\r" + Get7FormatStr(V1strper1);
+                                            ft2Segment[1] = segSubID.ToString();
+                                            ft2Segment[2] = okNumCode;
+                                            ft2Segment[3] = quantity;
+                                            ft2Segment[4] = sumPrice.ToString();
+                                            ft2Segment[5] = ks_Code;
+                                            ft2Segment[6] = getTime();
+                                            ft2Segment[7] = ft2Segment[6].ToString();
+                                            sendStrBody = sendStrBody + "\r" + Get7FormatStr(ft2Segment);
                                         }
                                     }
                                     sendStrAddCom = getHeadStr("EXS_E01", "3001") + pidAndPV1 + "\r" + Get7FormatStr(strType) + sendStrBody;
@@ -1882,7 +1882,7 @@ namespace CheckUpInterFace
                         continue;
                     }
                     string ks_Code = "";
-                    string dawCode = "";
+                    string quantity = "";
                     decimal sy_price = new decimal(0.00);
                     decimal sumPrice = new decimal(0.00);
                     string okNumCode = "";//场次
@@ -1898,22 +1898,22 @@ namespace CheckUpInterFace
                         }
                         if (subSegmengStr == "D06")
                         {
-                            okNumCode = GetSegPlaceValue(segStr, 2); ;
+                            okNumCode = GetSegPlaceValue(segStr, 2);
                             sy_price = System.Convert.ToDecimal(GetSegPlaceValue(segStr, 3));
-                            dawCode = GetSegPlaceValue(segStr, 4);
-                            sumPrice = sy_price * discount * Convert.ToInt32(dawCode);
-                            string[] V1strper1 = new string[11];
-                            V1strper1[0] = "FT2";
+                            quantity = GetSegPlaceValue(segStr, 4);
+                            sumPrice = sy_price * discount * Convert.ToInt32(quantity);
+                            string[] ft2Segment = new string[11];
+                            ft2Segment[0] = "FT2";
                             segSubID = segSubID + 1;
                             placeSegment = placeSegment + "\rFT2|" + segSubID;
-                            V1strper1[1] = segSubID.ToString();
-                            V1strper1[2] = okNumCode;
-                            V1strper1[3] = dawCode;
-                            V1strper1[4] = sumPrice.ToString();
-                            V1strper1[5] = ks_Code;
-                            V1strper1[6] = getTime();
-                            V1strper1[7] = V1strper1[6].ToString();
-                            sendStrBody = sendStrBody + "\r" + Get7FormatStr(V1strper1);
+                            ft2Segment[1] = segSubID.ToString();
+                            ft2Segment[2] = okNumCode;
+                            ft2Segment[3] = quantity;
+                            ft2Segment[4] = sumPrice.ToString();
+                            ft2Segment[5] = ks_Code;
+                            ft2Segment[6] = getTime();
+                            ft2Segment[7] = ft2Segment[6].ToString();
+                            sendStrBody = sendStrBody + "\r" + Get7FormatStr(ft2Segment);
                         }
                     }
                     Ofun.execSql(@"update SF_CHECK_PAY_COM set INTERFACE_PLACE = '" + placeSegment + "' where CHECK_PAY_COM_ID = " + checkPayComIDT + "");
@@ -1977,7 +1977,7 @@ namespace CheckUpInterFace
                     continue;
                 }
                 string ks_Code = "";
-                string dawCode = "";
+                string quantity = "";
                 decimal sy_price = new decimal(0.00);
                 decimal sumPrice = new decimal(0.00);
                 string okNumCode = "";//场次
@@ -1993,22 +1993,22 @@ namespace CheckUpInterFace
                     }
                     if (subSegmengStr == "D06")
                     {
-                        okNumCode = GetSegPlaceValue(segStr, 2); ;
+                        okNumCode = GetSegPlaceValue(segStr, 2);
                         sy_price = System.Convert.ToDecimal(GetSegPlaceValue(segStr, 3));
-                        dawCode = GetSegPlaceValue(segStr, 4);
-                        sumPrice = sy_price * discount * Convert.ToInt32(dawCode);
-                        string[] V1strper1 = new string[11];
-                        V1strper1[0] = "FT2";
+                        quantity = GetSegPlaceValue(segStr, 4);
+                        sumPrice = sy_price * discount * Convert.ToInt32(quantity);
+                        string[] ft2Segment = new string[11];
+                        ft2Segment[0] = "FT2";
                         segSubID = segSubID + 1;
                         placeSegment = placeSegment + "\rFT2|" + segSubID;
-                        V1strper1[1] = segSubID.ToString();
-                        V1strper1[2] = okNumCode;
-                        V1strper1[3] = dawCode;
-                        V1strper1[4] = sumPrice.ToString();
-                        V1strper1[5] = ks_Code;
-                        V1strper1[6] = getTime();
-                        V1strper1[7] = V1strper1[6].ToString();
-                        sendStrBody = sendStrBody + "\r" + Get7FormatStr(V1strper1);
+                        ft2Segment[1] = segSubID.ToString();
+                        ft2Segment[2] = okNumCode;
+                        ft2Segment[3] = quantity;
+                        ft2Segment[4] = sumPrice.ToString();
+                        ft2Segment[5] = ks_Code;
+                        ft2Segment[6] = getTime();
+                        ft2Segment[7] = ft2Segment[6].ToString();
+                        sendStrBody = sendStrBody + "\r" + Get7FormatStr(ft2Segment);
                     }
                 }
                 Ofun.execSql(@"update SF_CHECK_PAY_COM set INTERFACE_PLACE = '" + placeSegment + "' where CHECK_PAY_COM_ID = " + checkPayComIDT + "");

@@ -35,10 +35,10 @@ namespace CheckUpInterFace
             {
                 // A non-empty result from INIT_CARD_PASS means initialisation failed, and the card
                 // is refused before the card number is written.
-                string inti = urf.INIT_CARD_PASS();
-                if (!inti.Equals(""))
+                string initError = urf.INIT_CARD_PASS();
+                if (!initError.Equals(""))
                 {
-                    System.Windows.Forms.MessageBox.Show(inti+"此卡已经创建或格式不正确", "警告");
+                    System.Windows.Forms.MessageBox.Show(initError+"此卡已经创建或格式不正确", "警告");
                     urf.Exit();
                     return false;
                 }
@@ -184,19 +184,19 @@ namespace CheckUpInterFace
         /// <returns>卡号</returns>
         public string ReadCard(ref Int64 card_money)
         {
-            string _cardMoney = "";
+            string cardNo = "";
             UrfOperation urf = new UrfOperation();
             try
             {
                 // This blocks until the operator confirms the card is on the reader.
                 System.Windows.Forms.MessageBox.Show("请放入卡片");
-                _cardMoney = urf.Read();
+                cardNo = urf.Read();
                 Int64 init_money = urf.ReadValue();
                 // The value returned is whole yuan, as the Int64 carries it; the value shown keeps
                 // the cents.
                 card_money = init_money / 100;
                 System.Windows.Forms.MessageBox.Show("卡内实际金额为：" + (init_money / 100m).ToString() + " ，请与保存的金额进行核对!");
-                return _cardMoney;
+                return cardNo;
             }
             catch (URFException exp)
             {
