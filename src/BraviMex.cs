@@ -338,12 +338,11 @@ namespace CheckUpInterFace
 
         private int GetMarryID(string marry7)
         {
-            OracleQueryBF Ofun = new OracleQueryBF();
             int marryID;
             // Reads the first "^" component, the code Get7Marriage writes: "10" maps to 61, "90"
             // maps to 81, and anything else maps to 2. A value without "^" is read whole.
             string[] marrya = marry7.Split('^');
-            switch (marrya[0].ToString().Trim())
+            switch (marrya[0].Trim())
             {
                 case "10":
                     marryID = 61;
@@ -645,7 +644,7 @@ namespace CheckUpInterFace
                 }
                 if (strArr[i] != null)
                 {
-                    segment += strArr[i].ToString();
+                    segment += strArr[i];
                 }
             }
             return segment;
@@ -660,10 +659,10 @@ namespace CheckUpInterFace
             // with only one segment throws IndexOutOfRangeException here. With strResult
             // "MSH|..\rMSA|AA|123^456", place 3 and smallPlace 1 give "456".
             string[] segments = strResult.Split('\r');
-            string[] fields = segments[1].ToString().Split('|');
-            string fieldStr = fields[place].ToString();
-            string[] components = fieldStr.ToString().Split('^');
-            string value = components[smallPlace].ToString();
+            string[] fields = segments[1].Split('|');
+            string fieldStr = fields[place];
+            string[] components = fieldStr.Split('^');
+            string value = components[smallPlace];
             return value;
         }
 
@@ -680,10 +679,10 @@ namespace CheckUpInterFace
                 // that name is found.
                 if (segStr.Substring(0, 3) == segmentName)
                 {
-                    string[] fields = segStr.ToString().Split('|');
-                    string fieldStr = fields[place].ToString();
-                    string[] components = fieldStr.ToString().Split('^');
-                    string value = components[smallPlace].ToString();
+                    string[] fields = segStr.Split('|');
+                    string fieldStr = fields[place];
+                    string[] components = fieldStr.Split('^');
+                    string value = components[smallPlace];
                     return value;
                 }
             }
@@ -709,9 +708,9 @@ namespace CheckUpInterFace
             string[] segments = strResult.Split('\r');
             // This variant requires at least two segments. A one-segment reply throws here instead
             // of returning an error text, and the caller's catch block handles it.
-            string msaSegment = segments[1].ToString();
+            string msaSegment = segments[1];
             string[] fields = msaSegment.Split('|');
-            string resultCode = fields[1].ToString().Trim();
+            string resultCode = fields[1].Trim();
             // Any acknowledgement code other than "AA" is a failure. The sent and returned
             // messages go to the database log and the debug log, and the returned non-empty text
             // tells the caller to stop.
@@ -732,14 +731,14 @@ namespace CheckUpInterFace
             // bare "MSA|AE|..." reply is still judged by its code.
             if (segments.Length == 1)
             {
-                msaSegment = segments[0].ToString();
+                msaSegment = segments[0];
             }
             else
             {
-                msaSegment = segments[1].ToString();
+                msaSegment = segments[1];
             }
             string[] fields = msaSegment.Split('|');
-            string resultCode = fields[1].ToString().Trim();
+            string resultCode = fields[1].Trim();
             if (resultCode != "AA")
             {
                 insertLotToDatBase("访问平台" + messageName + "失败！发送消息 \r\n" + sendStr + "返回消息" + strResult);
@@ -843,25 +842,24 @@ namespace CheckUpInterFace
                     string[] segPIDResult = strResults[2].Split('|');
 
                     // 读取民族
-                    string mingZuStr = segPIDResult[22].ToString().Trim();
+                    string mingZuStr = segPIDResult[22].Trim();
                     string[] aryMingZu = mingZuStr.Trim().Split('^');
-                    string minZuName = aryMingZu[0].ToString().Trim();
+                    string minZuName = aryMingZu[0].Trim();
                     // 读取国籍
-                    string country = segPIDResult[28].ToString().Trim();
+                    string country = segPIDResult[28].Trim();
                     // 其他字段
-                    string mobile_code = segPIDResult[13].ToString().Trim();
+                    string mobile_code = segPIDResult[13].Trim();
 
-                    string phone = segPIDResult[14].ToString().Trim();
-                    string address = segPIDResult[11].ToString().Trim();
-                    string[] aryZhiye = segPIDResult[17].ToString().Trim().Split('^');
+                    string address = segPIDResult[11].Trim();
+                    string[] aryZhiye = segPIDResult[17].Trim().Split('^');
                     // PID-17 must contain a "^". Its second component is taken as the occupation,
                     // and a value without "^" throws IndexOutOfRangeException.
-                    string zhiye = aryZhiye[1].ToString().Trim();
-                    string gongZuoDanWei = segPIDResult[18].ToString().Trim();
+                    string zhiye = aryZhiye[1].Trim();
+                    string gongZuoDanWei = segPIDResult[18].Trim();
                     // Birthday must be exactly 14 digits (yyyyMMddHHmmss). A shorter date throws
                     // FormatException, and nothing catches it in this method.
                     DateTime birthday = DateTime.ParseExact(segPIDResult[7].Trim(), "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture);
-                    string[] aryClientsex = segPIDResult[8].ToString().Trim().Split('^');
+                    string[] aryClientsex = segPIDResult[8].Trim().Split('^');
                     int sex_id = Convert.ToInt32(aryClientsex[0]); // 性别
                     // Sex code 9 on the platform side maps to local sex_id 3, the reverse of
                     // Get7sex.
@@ -869,24 +867,24 @@ namespace CheckUpInterFace
                     {
                         sex_id = 3;
                     }
-                    string[] manzhen = segPIDResult[3].ToString().Split('^');
+                    string[] manzhen = segPIDResult[3].Split('^');
                     LogerHelper.DebugLog("manyCode :" + manzhen);
-                    string menZhenHao = manzhen[0].ToString().Trim(); //门诊号
+                    string menZhenHao = manzhen[0].Trim(); //门诊号
                     LogerHelper.DebugLog("menZhenHao :" + menZhenHao);
 
                     // PID-3 components are outpatient number^^^^ID card. Components 0 and 4 are
                     // read, so fewer than five components throws.
-                    Sfz = manzhen[4].ToString().Trim();// 身份证号
+                    Sfz = manzhen[4].Trim();// 身份证号
 
-                    string[] aryName = segPIDResult[5].ToString().Split('^');
-                    queryName = aryName[0].ToString().Trim();//姓名
+                    string[] aryName = segPIDResult[5].Split('^');
+                    queryName = aryName[0].Trim();//姓名
 
-                    string hisId = segPIDResult[2].ToString();
+                    string hisId = segPIDResult[2];
                     OracleQueryBF oF = new OracleQueryBF();
 
                     int clien_use_state_id = Convert.ToInt32(oF.GetScalar("select client_use_state_id from kh_client_use_state where client_use_state_name='使用'"));
 
-                    int marry_type_id = GetMarryID(segPIDResult[16].ToString().Trim());
+                    int marry_type_id = GetMarryID(segPIDResult[16].Trim());
 
                     int nationid;//民族
                     // Ethnicity is matched on kh_nation_type.memo against the first component of
@@ -977,9 +975,9 @@ namespace CheckUpInterFace
                     }
                     else
                     {
-                        string strResultMsa = strResultArr[1].ToString();
+                        string strResultMsa = strResultArr[1];
                         string[] segmentArra = strResultMsa.Split('|');
-                        string strResultCode = segmentArra[1].ToString().Trim();
+                        string strResultCode = segmentArra[1].Trim();
                         if (strResultCode != "AA")
                         {
                             insertLotToDatBase("访问平台注册失败AE！发送信息" + sendStr + "\r\n 返回消息" + stringHisResult);
@@ -1041,11 +1039,10 @@ namespace CheckUpInterFace
                     }
                     else
                     {
-                        string strResultMsa = strResultArr[1].ToString();
-                        LogerHelper.DebugLog("\r\n 段1" + strResultArr[1].ToString());
+                        string strResultMsa = strResultArr[1];
+                        LogerHelper.DebugLog("\r\n 段1" + strResultArr[1]);
                         string[] segmentArra = strResultMsa.Split('|');
-                        LogerHelper.DebugLog("\r\n 值0" + segmentArra[0].ToString());
-                        string strResultCode = segmentArra[1].ToString().Trim();
+                        LogerHelper.DebugLog("\r\n 值0" + segmentArra[0]);
                         // Component 2 of field 3 of the reply's second segment is stored as
                         // tj_regist.emp_nature. Only an AA reply reaches this step.
                         string empNatureID = getValue(stringResult, 3, 2);//患者就诊ID
@@ -1088,9 +1085,6 @@ namespace CheckUpInterFace
                 try
                 {
                     int cidL = oraFun.GetInt(@"select r.cid from  tj_regist r  where r.reg_id=" + reg_id);
-                    // addCom drops the trailing character of AddComIds, assuming it ends with a
-                    // comma.
-                    string addCom = Tj_regist.AddComIds.Substring(0, Tj_regist.AddComIds.Length - 1);
 
                     string pidAndPV1 = GetPID(cidL) + GetPV(cidL, reg_id);
 
@@ -1391,7 +1385,7 @@ namespace CheckUpInterFace
                                 foreach (string segStr in returnSeg)
                                 {
                                     //判断规定的段，进行信息转换，组成新的段
-                                    string str1 = segStr.Substring(0, 3).ToString();
+                                    string str1 = segStr.Substring(0, 3);
                                     if (str1 == "D05")
                                     {
                                         ks_Code = GetSegPlaceValue(segStr, 3);
@@ -1422,7 +1416,7 @@ namespace CheckUpInterFace
                                         ft2Segment[4] = sumPrice.ToString();
                                         ft2Segment[5] = ks_Code;
                                         ft2Segment[6] = getTime();
-                                        ft2Segment[7] = ft2Segment[6].ToString();
+                                        ft2Segment[7] = ft2Segment[6];
                                         sendStrHead = sendStrHead + "\r" + Get7FormatStr(ft2Segment);
                                     }
                                 }
@@ -1451,7 +1445,7 @@ namespace CheckUpInterFace
                     }
                     catch (Exception e)
                     {
-                        insertLotToDatBase("发送收费信息异常" + e.StackTrace + e.Message + e.Message.ToString());
+                        insertLotToDatBase("发送收费信息异常" + e.StackTrace + e.Message + e.Message);
                         LogerHelper.ExcepLog("\r\n发送收费信息到平台异常\r\n" + e.StackTrace + "\r\n" + sendChargeStr, e);
                         return "\r\n发送收费信息到平台异常！" + e.Message;
                     }
@@ -1553,7 +1547,7 @@ namespace CheckUpInterFace
                                     {
 
                                         //判断规定的段，进行信息转换，组成新的段
-                                        string str1 = segStr.Substring(0, 3).ToString();
+                                        string str1 = segStr.Substring(0, 3);
                                         if (str1 == "D05")
                                         {
                                             ks_Code = GetSegPlaceValue(segStr, 3);
@@ -1574,7 +1568,7 @@ namespace CheckUpInterFace
                                             ft2Segment[4] = sumPrice.ToString();
                                             ft2Segment[5] = ks_Code;
                                             ft2Segment[6] = getTime();
-                                            ft2Segment[7] = ft2Segment[6].ToString();
+                                            ft2Segment[7] = ft2Segment[6];
                                             sendStrBody = sendStrBody + "\r" + Get7FormatStr(ft2Segment);
                                         }
                                     }
@@ -1753,15 +1747,15 @@ namespace CheckUpInterFace
                     insertLotToDatBase("诊疗id" + comCode + "没有对应的收费项目。发送:" + sendStr + "返回:" + httpReturn);
                     errStr = "诊疗id" + comCode + "没有对应的收费项目 . 入参:" + sendStr + " 返回:" + httpReturn;
                 }
-                string[] returnMsa = splitStrClientInfo0[1].ToString().Split('|');
-                string status = returnMsa[1].ToString().Trim();
+                string[] returnMsa = splitStrClientInfo0[1].Split('|');
+                string status = returnMsa[1].Trim();
                 // A non-"AA" acknowledgement sets errStr, but the method still goes on to the "空费"
                 // check. Callers must therefore test errStr before they use the return value.
                 if (status != "AA")
                 {
                     errStr = "1004AE";
                 }
-                string businessStr = GetSegPlaceValue(splitStrClientInfo0[4].ToString(), 3).Trim();
+                string businessStr = GetSegPlaceValue(splitStrClientInfo0[4], 3).Trim();
                 // Field 3 of the fifth segment equal to "0" means the item has no fee. Callers
                 // compare against the literal "空费" and skip the item without sending a charge.
                 if (businessStr == "0")//空费
@@ -1802,9 +1796,9 @@ namespace CheckUpInterFace
                 LogerHelper.DebugLog("\r\n 修改客户信息返回" + stringHisResult);
                 string[] strResultArr = stringHisResult.Split('\r');
                 // A one-segment reply throws here and is reported through the catch block.
-                string strResultMsa = strResultArr[1].ToString();
+                string strResultMsa = strResultArr[1];
                 string[] segmentArra = strResultMsa.Split('|');
-                string strResultCode = segmentArra[1].ToString().Trim();
+                string strResultCode = segmentArra[1].Trim();
                 if (strResultCode != "AA")
                 {
                     insertLotToDatBase("访问平台修改客户失败AE！发送信息" + sendStr + "\r\n 返回消息" + stringHisResult);
@@ -1891,7 +1885,7 @@ namespace CheckUpInterFace
                     foreach (string segStr in returnSeg)
                     {
                         //判断规定的段，进行信息转换，组成新的段
-                        string subSegmengStr = segStr.Substring(0, 3).ToString();
+                        string subSegmengStr = segStr.Substring(0, 3);
                         if (subSegmengStr == "D05")
                         {
                             ks_Code = GetSegPlaceValue(segStr, 3);
@@ -1912,7 +1906,7 @@ namespace CheckUpInterFace
                             ft2Segment[4] = sumPrice.ToString();
                             ft2Segment[5] = ks_Code;
                             ft2Segment[6] = getTime();
-                            ft2Segment[7] = ft2Segment[6].ToString();
+                            ft2Segment[7] = ft2Segment[6];
                             sendStrBody = sendStrBody + "\r" + Get7FormatStr(ft2Segment);
                         }
                     }
@@ -1986,7 +1980,7 @@ namespace CheckUpInterFace
                 foreach (string segStr in returnSeg)
                 {
                     //判断规定的段，进行信息转换，组成新的段
-                    string subSegmengStr = segStr.Substring(0, 3).ToString();
+                    string subSegmengStr = segStr.Substring(0, 3);
                     if (subSegmengStr == "D05")
                     {
                         ks_Code = GetSegPlaceValue(segStr, 3);
@@ -2007,7 +2001,7 @@ namespace CheckUpInterFace
                         ft2Segment[4] = sumPrice.ToString();
                         ft2Segment[5] = ks_Code;
                         ft2Segment[6] = getTime();
-                        ft2Segment[7] = ft2Segment[6].ToString();
+                        ft2Segment[7] = ft2Segment[6];
                         sendStrBody = sendStrBody + "\r" + Get7FormatStr(ft2Segment);
                     }
                 }
@@ -2101,10 +2095,10 @@ namespace CheckUpInterFace
         /// </summary>
         public string GetSegSmallPlaceValue(string segStr, int place, int smallPlace)
         {
-            string[] aryStr1 = segStr.ToString().Split('|');
-            string valueStrTemp = aryStr1[place].ToString();
-            string[] aryStr2 = valueStrTemp.ToString().Split('^');
-            string returnStr = aryStr2[smallPlace].ToString();
+            string[] aryStr1 = segStr.Split('|');
+            string valueStrTemp = aryStr1[place];
+            string[] aryStr2 = valueStrTemp.Split('^');
+            string returnStr = aryStr2[smallPlace];
             return returnStr;
         }
         /// <summary>
@@ -2113,8 +2107,8 @@ namespace CheckUpInterFace
         /// </summary>
         public string GetSegPlaceValue(string segStr, int place)
         {
-            string[] aryStr1 = segStr.ToString().Split('|');
-            string valueStrTemp = aryStr1[place].ToString();
+            string[] aryStr1 = segStr.Split('|');
+            string valueStrTemp = aryStr1[place];
             return valueStrTemp;
         }
         #endregion
