@@ -2154,7 +2154,7 @@ namespace CheckUpInterFace
             db.Open();
             try
             {
-                int intRows = db.ExecuteNonQuery(CommandType.StoredProcedure, "ins_jb_log", ps);
+                db.ExecuteNonQuery(CommandType.StoredProcedure, "ins_jb_log", ps);
                 flag = ps["p_flag"].Value.ToString();
             }
             finally

@@ -516,7 +516,7 @@ namespace CheckUpInterFace
             try
             {
                 data.Open();
-                int recordsAffected = data.ExecuteNonQuery(CommandType.StoredProcedure, "p_PhysicalApply_Insert", queryArgs);
+                data.ExecuteNonQuery(CommandType.StoredProcedure, "p_PhysicalApply_Insert", queryArgs);
                 returnint = Convert.ToInt32(queryArgs["@return"].Value);
                 // On insert, a return of zero or less counts as failure. On delete, only a
                 // negative value does.
@@ -557,7 +557,7 @@ namespace CheckUpInterFace
             try
             {
                 data.Open();
-                int recordsAffected = data.ExecuteNonQuery(CommandType.StoredProcedure, "p_PhysicalApply_Delete", queryArgs);
+                data.ExecuteNonQuery(CommandType.StoredProcedure, "p_PhysicalApply_Delete", queryArgs);
                 returnint = Convert.ToInt32(queryArgs["@return"].Value);
                 // The procedure returns -999 when the item is already done and cannot be
                 // withdrawn. Every negative code returns the same message to the caller.

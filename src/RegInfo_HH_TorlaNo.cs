@@ -247,17 +247,17 @@ namespace CheckUpInterFace
             #region 人员信息
 
             // Sex_id 1 maps to SEXM, 2 to SEXF, and any other value stays SEXU.
-            string sex_id = "SEXU";
+            string gender = "SEXU";
             ////1 男，2 女
             try
             {
                 if (kh_client.Sex_id == 1)
                 {
-                    sex_id = "SEXM";
+                    gender = "SEXM";
                 }
                 else if (kh_client.Sex_id == 2)
                 {
-                    sex_id = "SEXF";
+                    gender = "SEXF";
                 }
 
                 string tips = "";
@@ -269,11 +269,11 @@ namespace CheckUpInterFace
                 {
                     // The birthday goes out as ToShortDateString, so its format follows the
                     // current thread culture of the machine running this.
-                    pid = getPatient(serverpage, "", kh_client.Name, sex_id, kh_client.Birthday.ToShortDateString(), kh_mobile, "", "护照", kh_client_info.Passport, ref tips);
+                    pid = getPatient(serverpage, "", kh_client.Name, gender, kh_client.Birthday.ToShortDateString(), kh_mobile, "", "护照", kh_client_info.Passport, ref tips);
                 }
                 else
                 {
-                    pid = getPatient(serverpage, "", kh_client.Name, sex_id, kh_client.Birthday.ToShortDateString(), kh_mobile, "", "身份证", kh_client_info.Identity_card, ref tips);
+                    pid = getPatient(serverpage, "", kh_client.Name, gender, kh_client.Birthday.ToShortDateString(), kh_mobile, "", "身份证", kh_client_info.Identity_card, ref tips);
                 }
 
 
@@ -291,11 +291,11 @@ namespace CheckUpInterFace
                     string data = "";
                     if (!kh_client_info.Passport.Equals(""))
                     {
-                        data = GetPatientJSON("", kh_client.Name, sex_id, "", kh_client.Birthday.ToShortDateString(), "", "", "", "", "", "", "", "", "", "01", "护照", kh_client_info.Passport, "", "", kh_mobile, "", kh_client_info.Address, "");
+                        data = GetPatientJSON("", kh_client.Name, gender, "", kh_client.Birthday.ToShortDateString(), "", "", "", "", "", "", "", "", "", "01", "护照", kh_client_info.Passport, "", "", kh_mobile, "", kh_client_info.Address, "");
                     }
                     else
                     {
-                        data = GetPatientJSON("", kh_client.Name, sex_id, "", kh_client.Birthday.ToShortDateString(), "", "", "", "", "", "", "", "", "", "01", "身份证", kh_client_info.Identity_card, "", "", kh_mobile, "", kh_client_info.Address, "");
+                        data = GetPatientJSON("", kh_client.Name, gender, "", kh_client.Birthday.ToShortDateString(), "", "", "", "", "", "", "", "", "", "01", "身份证", kh_client_info.Identity_card, "", "", kh_mobile, "", kh_client_info.Address, "");
                     }
 
                     string returnstr = HttpConnectToServer(serverpage, data);
@@ -354,28 +354,28 @@ namespace CheckUpInterFace
             // this is called.
             serverpage = serverpage + "/updatePatient";
 
-            string sex_id = "SEXU";
+            string gender = "SEXU";
             ////1 男，2 女
             try
             {
                 if (kh_client.Sex_id == 1)
                 {
-                    sex_id = "SEXM";
+                    gender = "SEXM";
                 }
                 else if (kh_client.Sex_id == 2)
                 {
-                    sex_id = "SEXF";
+                    gender = "SEXF";
                 }
 
                 string data = "";
 
                 if (!kh_client_info.Passport.Equals(""))
                 {
-                    data = GetPatientJSON(kh_client.Ccode, kh_client.Name, sex_id, "", kh_client.Birthday.ToShortDateString(), "", "", "", "", "", "", "", "", "", "01", "护照", kh_client_info.Passport, "", "", kh_mobile, "", kh_client_info.Address, "");
+                    data = GetPatientJSON(kh_client.Ccode, kh_client.Name, gender, "", kh_client.Birthday.ToShortDateString(), "", "", "", "", "", "", "", "", "", "01", "护照", kh_client_info.Passport, "", "", kh_mobile, "", kh_client_info.Address, "");
                 }
                 else
                 {
-                    data = GetPatientJSON(kh_client.Ccode, kh_client.Name, sex_id, "", kh_client.Birthday.ToShortDateString(), "", "", "", "", "", "", "", "", "", "01", "身份证", kh_client_info.Identity_card, "", "", kh_mobile, "", kh_client_info.Address, "");
+                    data = GetPatientJSON(kh_client.Ccode, kh_client.Name, gender, "", kh_client.Birthday.ToShortDateString(), "", "", "", "", "", "", "", "", "", "01", "身份证", kh_client_info.Identity_card, "", "", kh_mobile, "", kh_client_info.Address, "");
                 }
 
 
@@ -606,12 +606,11 @@ namespace CheckUpInterFace
             parameters.Add("@f_SpecimenType", f_SpecimenType, DbType.String);
             parameters.Add("@return", return_value, DbType.Int32);
             parameters["@return"].Direction = ParameterDirection.ReturnValue;
-            int iVal = 0;
 
             try
             {
                 da.Open();
-                iVal = da.ExecuteNonQuery(CommandType.StoredProcedure, "p_PhysicalApply_Insert", parameters);
+                da.ExecuteNonQuery(CommandType.StoredProcedure, "p_PhysicalApply_Insert", parameters);
                 return_value = Convert.ToInt32(parameters["@return"].Value);
                 // The procedure's return value decides success. Zero or below is a failure, the
                 // full input is logged, and a generic message is returned.
@@ -674,12 +673,11 @@ namespace CheckUpInterFace
             parameters.Add("@f_ApplyCode", f_ApplyCode, DbType.String);
             parameters.Add("@return", return_value, DbType.Int32);
             parameters["@return"].Direction = ParameterDirection.ReturnValue;
-            int iVal = 0;
 
             try
             {
                 da.Open();
-                iVal = da.ExecuteNonQuery(CommandType.StoredProcedure, "p_PhysicalApply_Delete", parameters);
+                da.ExecuteNonQuery(CommandType.StoredProcedure, "p_PhysicalApply_Delete", parameters);
                 return_value = Convert.ToInt32(parameters["@return"].Value);
                 // Only negative return values fail a delete; zero counts as success. The value
                 // -999 marks an item already performed, and the log entry is prefixed accordingly.
@@ -935,7 +933,7 @@ namespace CheckUpInterFace
             requestStream.Write(data, 0, data.Length);
             requestStream.Close();
 
-            string responseStr = string.Empty; ;
+            string responseStr = string.Empty;
             try
             {
                 //创建HTTPWebResponse对象
